@@ -11,7 +11,7 @@ namespace Us.Core.BLL.cyteno
         {
             _apiresult.result = 0;
             sSearch = "";
-            sSQL = @" select * from (select * ,(select codeName from tb_dictionary C Where C.CodeID=T.IsEnable and CodeOf='YesNo') 
+            sSQL = @" select * from (select * ,(select codeName from tb_systemdictionary C Where C.CodeID=T.IsEnable and CodeOf='YesNo') 
 as IsEnableName
  from tb_systemmenubutton T) as newtable where isdel='0'";
             if (!string.IsNullOrEmpty(pPage.sSearch))
