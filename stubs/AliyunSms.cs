@@ -1,3 +1,4 @@
+// 替身（stand-in）：代替阿里云短信网关（此处无法访问的外部服务），不发送短信，只把每条短信记录到 WebRoot 下的 App_Data/sms_outbox.txt
 using System;
 using System.IO;
 using Us.Standard.UsTools;
