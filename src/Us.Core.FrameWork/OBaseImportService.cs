@@ -32,7 +32,7 @@ namespace Us.Core.FrameWork
             Dictionary<string, string> dict = new Dictionary<string, string>();
             foreach (DataColumn dc in dt.Columns)
             {
-                dict[dc.ColumnName] = dt.Rows[0][dc].Ext_IsDBNull();
+                dict[dc.ColumnName] = UsKDbTools.ToText(dt.Rows[0][dc]);
             }
             return new APIResult { result = 0, data = dict };
         }
@@ -99,7 +99,7 @@ namespace Us.Core.FrameWork
         }
 
         /// <summary>
-        /// 字典名称转为编号，名称列存原值
+        /// 字典名称转为编号，名称列存名称；拆分列(编号,名称)取编号
         /// </summary>
         public APIResult UsImport_FieldTranslate(ref DataTable dt, ref UsImportSet_Object settings, List<UsImport_FieldTranslate> list)
         {
@@ -116,16 +116,17 @@ namespace Us.Core.FrameWork
                     string sName = dr[ft.EnglishKey].Ext_IsDBNull();
                     if (ft.needTrim) { sName = sName.Trim(); }
                     if (sName == "") { continue; }
+                    string sCode = sName.Split(',')[0];
                     DataRow drDict = null;
                     foreach (DataRow d in dtDict.Rows)
                     {
                         if (d["isdel"].Ext_IsDBNull() != "1" && UsEq(d["codeof"], ft.DictionaryKey)
-                            && (ft.IsSplitDict ? UsEq(d["codeid"], sName.Split(',')[0]) : UsEq(d["codename"], sName)))
+                            && (ft.IsSplitDict ? UsEq(d["codeid"], sCode) : UsEq(d["codename"], sName)))
                         { drDict = d; break; }
                     }
                     dr[ft.ChinaKey] = drDict == null ? sName : drDict["codename"];
-                    dr[ft.EnglishKey] = drDict == null ? "" : drDict["codeid"];
-                    if (drDict == null) { UsImport_Mark(dr, sName + "不存在"); }
+                    dr[ft.EnglishKey] = drDict != null ? drDict["codeid"] : ft.IsSplitDict ? sCode : "";
+                    if (drDict == null && !ft.IsSplitDict) { UsImport_Mark(dr, sName + "不存在"); }
                 }
             }
             return r;
@@ -236,7 +237,7 @@ namespace Us.Core.FrameWork
                 IRow row = sheet.CreateRow(i + 1);
                 for (int j = 0; j < sEnglish.Length; j++)
                 {
-                    row.CreateCell(j).SetCellValue(dt.Columns.Contains(sEnglish[j]) ? dt.Rows[i][sEnglish[j]].Ext_IsDBNull() : "");
+                    row.CreateCell(j).SetCellValue(dt.Columns.Contains(sEnglish[j]) ? UsKDbTools.ToText(dt.Rows[i][sEnglish[j]]) : null);
                 }
             }
             UsExport_Validation(sheet, checks);

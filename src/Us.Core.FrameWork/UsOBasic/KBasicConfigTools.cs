@@ -58,7 +58,10 @@ namespace Us.Core.FrameWork.UsOBasic
                 if (dictConfig == null)
                 {
                     DataTable dt = new DataTable();
-                    new UsKDbTools().ExecuteSQL("select sacid,sacvalue from tb_sysrunaddconfig where isdel='0'", ref dt);
+                    if (new UsKDbTools().ExecuteSQL("select sacid,sacvalue from tb_sysrunaddconfig where isdel='0'", ref dt) != 0)
+                    {
+                        return null;
+                    }
                     dictConfig = new Dictionary<string, string>();
                     foreach (DataRow dr in dt.Rows)
                     {
