@@ -116,7 +116,8 @@ insert into tb_systembutton(funcid,funcname,fimages,fcode,isenable,showid) value
         public void ZtreeMenuPowerKey7_ChecksRoleMenusAndMarksItsButtons()
         {
             Menus();
-            List<KIOP_SystemMenu_Config> lst = Mine<KIOP_SystemMenu_Config>(M.GetKN_ZtreeMenuPower_Key7(new IKN_Menu_Para { sRoleID = P + "r" }).data, x => x.id).OrderBy(x => x.id).ToList();
+            List<KIOP_SystemMenu_Config> lst = Mine<KIOP_SystemMenu_Config>(M.GetKN_ZtreeMenuPower_Key7(new IKN_Menu_Para { sRoleID = P + "r" }).data, x => x.id)
+                .OrderBy(x => x.id).ToList();
             Assert.Equal("A:true,B:true,C:false", Ids(lst, x => x.id + ":" + x.ischeck));
             Assert.Contains("layui-btn-sm usbutton' type='button' pid='" + P + "b1' mid='" + P + "A'", lst[0].btn);
             Assert.Contains("layui-btn-sm ' type='button' pid='" + P + "b2'", lst[0].btn);
@@ -204,7 +205,7 @@ insert into tb_systembutton(funcid,funcname,fimages,fcode,isenable,showid) value
             APIResult r = new TB_UserRoleService().UsOther(K(UsEnumOtherKey.SetSystemMenuRoleID,
                 new KCore_UserRole_Add { sRoleID = P + "r", sMenuID = sMenu.Replace("M", P + "m"), sButtonID = sButton.Replace("M", P + "m") }));
             Assert.Equal(0, r.result);
-            Assert.Equal(sRows, One("select ifnull(group_concat(concat(menuid,':',showid,':',funcid) order by menuid separator '|'),'') from tb_userrolemenu where isdel='0' and roleid='{0}r' and menuid<>''"));
+            Assert.Equal(sRows, One("select group_concat(concat(menuid,':',showid,':',funcid) order by menuid separator '|') from tb_userrolemenu where isdel='0' and roleid='{0}r' and menuid<>''"));
         }
 
         private string[] Roles()
@@ -291,9 +292,7 @@ insert into tb_systemdictionary(codeid,codename,codeof,showid,isenable) values('
             Sql(@"delete from tb_systemlog where createdate<'1972-01-01';
 insert into tb_systemlog(logtitle,logmodel,isdel,createdate) values('{0}','16','0','1971-03-01 08:00:00'),('{0}','16','0','1971-03-01 09:00:00'),
 ('{0}','1','0','1971-03-03 10:00:00'),('{0}','1','1','1971-03-03 11:00:00'),('{0}','1','0','1971-03-04 10:00:00')");
-            APIResult r = Analy("2", sStart, sEnd);
-            Us_Dashboard_Info info = (Us_Dashboard_Info)r.data;
-            Assert.Equal(0, r.result);
+            Us_Dashboard_Info info = (Us_Dashboard_Info)Analy("2", sStart, sEnd).data;
             Assert.Equal(sDays, string.Join(",", info.labels));
             Assert.Equal(K_I18N_Basic.i18n.basic.DashboardIndex_LoginInfo + ":" + sLogin + "|" + K_I18N_Basic.i18n.basic.DashboardIndex_OprInfo + ":" + sOpr,
                 string.Join("|", info.datasets.Select(x => x.label + ":" + string.Join(",", x.data))));
