@@ -244,7 +244,7 @@ namespace Us.Core.FrameWork
             string sVirtual = "/upload/export/" + string.Concat((so.sShowName ?? "").Split(Path.GetInvalidFileNameChars()))
                 + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".xlsx";
             string sPath = UsKMapPath.UsPath(sVirtual);
-            Directory.CreateDirectory(Path.GetDirectoryName(sPath));
+            UsKDirTools.UsKDirCheck_FilePath(sPath, true);
             using (FileStream fs = new FileStream(sPath, FileMode.Create))
             {
                 wb.Write(fs);

@@ -131,13 +131,21 @@ namespace Us.Core.FrameWork
             {
                 return null;
             }
+            return DataRowToEntity(dt.Rows[0], entity);
+        }
+
+        /// <summary>
+        /// 行数据填充实体：列对应去掉一个字母前缀的属性（token -> sToken）
+        /// </summary>
+        public static object DataRowToEntity(DataRow dr, object entity)
+        {
             Dictionary<string, PropertyInfo> dictProp = EntityProps(entity);
-            foreach (DataColumn dc in dt.Columns)
+            foreach (DataColumn dc in dr.Table.Columns)
             {
                 PropertyInfo pi;
                 if (dictProp.TryGetValue(dc.ColumnName.ToLower(), out pi))
                 {
-                    pi.SetValue(entity, ToText(dt.Rows[0][dc]));
+                    pi.SetValue(entity, ToText(dr[dc]));
                 }
             }
             return entity;

@@ -42,12 +42,7 @@ namespace Us.Core.FrameWork.UsOBasic
                 dictToken.Clear();
                 foreach (DataRow dr in dt.Rows)
                 {
-                    TB_UserInfo_Token entity = new TB_UserInfo_Token();
-                    entity.sToken = dr["token"].Ext_IsDBNull();
-                    entity.sTokenInfo = dr["tokeninfo"].Ext_IsDBNull();
-                    entity.sUserID = dr["userid"].Ext_IsDBNull();
-                    entity.sLoginID = dr["loginid"].Ext_IsDBNull();
-                    entity.sExpiresDate = dr["expiresdate"].Ext_IsDBNull();
+                    TB_UserInfo_Token entity = (TB_UserInfo_Token)UsKDbTools.DataRowToEntity(dr, new TB_UserInfo_Token());
                     dictToken[entity.sToken] = entity;
                 }
             }
@@ -194,12 +189,10 @@ namespace Us.Core.FrameWork.UsOBasic
             Dictionary<string, List<TB_UserRoleMenu>> dict = new Dictionary<string, List<TB_UserRoleMenu>>();
             foreach (DataRow dr in dt.Rows)
             {
-                TB_UserRoleMenu entity = new TB_UserRoleMenu();
-                entity.sRoleID = dr["roleid"].Ext_IsDBNull();
-                entity.sMenuID = dr["menuid"].Ext_IsDBNull();
-                entity.sFuncID = dr["funcid"].Ext_IsDBNull();
-                if (!dict.ContainsKey(entity.sRoleID)) dict[entity.sRoleID] = new List<TB_UserRoleMenu>();
-                dict[entity.sRoleID].Add(entity);
+                TB_UserRoleMenu entity = (TB_UserRoleMenu)UsKDbTools.DataRowToEntity(dr, new TB_UserRoleMenu());
+                string sRoleID = entity.sRoleID ?? "";
+                if (!dict.ContainsKey(sRoleID)) dict[sRoleID] = new List<TB_UserRoleMenu>();
+                dict[sRoleID].Add(entity);
             }
             dictRole = dict;
         }
