@@ -8,9 +8,9 @@ namespace Us.Core.FrameWork
     /// </summary>
     public interface IDbTools
     {
-        int ExecuteSQL(string sSQL);
-        int ExecuteSQL(string sSQL, ref DataTable dt);
-        string ExecuteSQLScalar(string sSQL);
+        int ExecuteSQL(string sSQL, Dictionary<string, object> dictPara = null);
+        int ExecuteSQL(string sSQL, ref DataTable dt, Dictionary<string, object> dictPara = null);
+        string ExecuteSQLScalar(string sSQL, Dictionary<string, object> dictPara = null);
         int PaginationPage(string sSQL, ref PaginationPage pPage);
         object GetEntityByEntity(object entity);
         object GetEntityByEntity(object entity, string sSQL);

@@ -180,7 +180,7 @@ namespace Us.Core.FrameWork
             APIResult r = new APIResult();
             DataTable dt = new DataTable();
             r.result = res.ExecuteSQL(isExist.ExistSQL, ref dt);
-            if (r.result != 0) { return r; }
+            if (r.result != 0) { r.msg = "存在检查失败"; return r; }
             isExist.IsExist = UsImport_Type(dt.Rows.Count > 0, isExist.IsCheckUpdateKey);
             isExist.ExistValue = dt.Rows.Count > 0 ? dt.Rows[0][0].Ext_IsDBNull() : null;
             return r;

@@ -29,20 +29,20 @@ namespace Us.Core.FrameWork
 
         #region 执行
         /// <summary>
-        /// 执行SQL（可多条语句），0成功 -1失败
+        /// 执行SQL（可多条语句，dictPara为@参数），0成功 -1失败
         /// </summary>
-        public int ExecuteSQL(string sSQL)
+        public int ExecuteSQL(string sSQL, Dictionary<string, object> dictPara = null)
         {
-            return Run(sSQL, null, cmd => { cmd.ExecuteNonQuery(); return 0; }, -1);
+            return Run(sSQL, dictPara, cmd => { cmd.ExecuteNonQuery(); return 0; }, -1);
         }
 
         /// <summary>
         /// 执行查询到DataTable，0成功 -1失败
         /// </summary>
-        public int ExecuteSQL(string sSQL, ref DataTable dt)
+        public int ExecuteSQL(string sSQL, ref DataTable dt, Dictionary<string, object> dictPara = null)
         {
             DataTable dtNew = new DataTable();
-            int iResult = Run(sSQL, null, cmd => { new MySqlDataAdapter(cmd).Fill(dtNew); return 0; }, -1);
+            int iResult = Run(sSQL, dictPara, cmd => { new MySqlDataAdapter(cmd).Fill(dtNew); return 0; }, -1);
             dt = dtNew;
             return iResult;
         }
@@ -50,9 +50,9 @@ namespace Us.Core.FrameWork
         /// <summary>
         /// 第一个单元格的文本，无行为空，错误为-1
         /// </summary>
-        public string ExecuteSQLScalar(string sSQL)
+        public string ExecuteSQLScalar(string sSQL, Dictionary<string, object> dictPara = null)
         {
-            return Run(sSQL, null, cmd => ToText(cmd.ExecuteScalar()) ?? "", "-1");
+            return Run(sSQL, dictPara, cmd => ToText(cmd.ExecuteScalar()) ?? "", "-1");
         }
 
         /// <summary>
@@ -235,12 +235,19 @@ namespace Us.Core.FrameWork
         /// </summary>
         private HashSet<string> TableColumns(string sTable)
         {
-            return dictColumns.GetOrAdd(sTable, t =>
+            HashSet<string> hsCols = dictColumns.GetOrAdd(sTable, t =>
             {
                 DataTable dt = null;
                 ExecuteSQL("select column_name from information_schema.columns where table_schema=database() and table_name='" + t.UsSQLSearchBadCharV2() + "'", ref dt);
                 return new HashSet<string>(dt.Rows.Cast<DataRow>().Select(dr => dr[0].ToString().ToLower()));
             });
+            if (hsCols.Count == 0)
+            {
+                //读取失败或表不存在时不缓存，下次重新读取
+                HashSet<string> hsNone;
+                dictColumns.TryRemove(sTable, out hsNone);
+            }
+            return hsCols;
         }
 
         /// <summary>

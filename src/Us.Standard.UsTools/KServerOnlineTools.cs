@@ -58,6 +58,10 @@ namespace Us.Standard.UsTools
                 {
                     UsKLogTools.E("ffmpeg:" + ex.Message);
                 }
+                finally
+                {
+                    p.Dispose();
+                }
             }
         }
 

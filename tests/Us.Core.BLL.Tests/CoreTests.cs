@@ -109,6 +109,27 @@ namespace Us.Core.BLL.Tests
             Assert.Equal(int.Parse(r1.sRoleID) + 1, int.Parse(r2.sRoleID));
         }
 
+        /// <summary>
+        /// 表结构缓存测试用实体
+        /// </summary>
+        public class TB_ColumnCache
+        {
+            public string iID { get; set; }
+            public string sName { get; set; }
+        }
+
+        [Fact]
+        public void TableColumns_LookupFindingNone_IsReadAgain()
+        {
+            IDbTools res = new UsKDbTools();
+            res.ExecuteSQL("drop table if exists tb_columncache");
+            Assert.Equal(-1, res.AddByEntity(new TB_ColumnCache { sName = sKey }));
+            res.ExecuteSQL("create table tb_columncache(id int auto_increment primary key, name varchar(50))");
+            Assert.Equal(0, res.AddByEntity(new TB_ColumnCache { sName = sKey }));
+            Assert.Equal(sKey, res.ExecuteSQLScalar("select name from tb_columncache"));
+            res.ExecuteSQL("drop table tb_columncache");
+        }
+
         [Fact]
         public void DatabaseError_Is_Minus1()
         {

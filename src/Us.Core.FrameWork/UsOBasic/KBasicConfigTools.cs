@@ -130,8 +130,10 @@ namespace Us.Core.FrameWork.UsOBasic
             string sSACID = typeof(Us_Core_Setup_Set).Name;
             string sValue = UsJSONTools.SerializeObject(_setup);
             string sSQL = "update tb_sysrunaddconfig set sacvalue='{1}',updatedate=now() where sacid='{0}' and isdel='0'";
-            new UsKDbTools().ExecuteSQL(string.Format(sSQL, sSACID, sValue.Ext_SQLBadChar()));
-            RunAddConfigCache.CacheUpdate(sSACID, sValue);
+            if (new UsKDbTools().ExecuteSQL(string.Format(sSQL, sSACID, sValue.Ext_SQLBadChar())) == 0)
+            {
+                RunAddConfigCache.CacheUpdate(sSACID, sValue);
+            }
         }
 
         public static Us_Core_Email_Set Us_Core_Email_Set_Config()

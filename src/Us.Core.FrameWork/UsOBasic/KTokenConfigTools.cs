@@ -36,7 +36,10 @@ namespace Us.Core.FrameWork.UsOBasic
         {
             DataTable dt = new DataTable();
             string sSQL = "select * from tb_userinfo_token where isdel='0' and expiresdate>='" + DateTime.Now.ToString(sTimeFormat) + "'";
-            new UsKDbTools().ExecuteSQL(sSQL, ref dt);
+            if (new UsKDbTools().ExecuteSQL(sSQL, ref dt) != 0)
+            {
+                return;
+            }
             lock (dictToken)
             {
                 dictToken.Clear();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Us.Core.Entity;
 using Us.Standard.UsTools;
@@ -121,7 +122,7 @@ namespace Us.Core.FrameWork.UsOBasic
         public static APIResult UsK_SMS_IsUsed(string sTel, string sCode, int iMinute)
         {
             APIResult _apiresult = new APIResult();
-            if (UsK_SMS_Count(sTel, iMinute, " and isenable='1' and smscode='" + sCode + "'").Ext_ToInt() < 1)
+            if (UsK_SMS_Count(sTel, iMinute, " and isenable='1' and smscode=@smscode", sCode).Ext_ToInt() < 1)
             {
                 _apiresult.result = -1;
                 _apiresult.msg = "验证码错误或已失效";
@@ -134,17 +135,17 @@ namespace Us.Core.FrameWork.UsOBasic
         /// </summary>
         public static int UsK_SMS_BeUsed(string sTel, string sCode)
         {
-            string sSQL = "update tb_syssmscheck set isenable='0',updatedate=now() where usertel='{0}' and smscode='{1}' and isenable='1'";
-            return new UsKDbTools().ExecuteSQL(string.Format(sSQL, sTel, sCode));
+            string sSQL = "update tb_syssmscheck set isenable='0',updatedate=now() where usertel=@usertel and smscode=@smscode and isenable='1'";
+            return new UsKDbTools().ExecuteSQL(sSQL, new Dictionary<string, object> { { "@usertel", sTel }, { "@smscode", sCode } });
         }
 
         /// <summary>
         /// iMinute 分钟内该号码的记录数
         /// </summary>
-        private static string UsK_SMS_Count(string sTel, int iMinute, string sWhere)
+        private static string UsK_SMS_Count(string sTel, int iMinute, string sWhere, string sCode = null)
         {
-            string sSQL = "select count(*) from tb_syssmscheck where isdel='0' and usertel='{0}' and createdate>date_sub(now(),interval {1} minute)";
-            return new UsKDbTools().ExecuteSQLScalar(string.Format(sSQL, sTel, iMinute) + sWhere);
+            string sSQL = "select count(*) from tb_syssmscheck where isdel='0' and usertel=@usertel and createdate>date_sub(now(),interval {0} minute)";
+            return new UsKDbTools().ExecuteSQLScalar(string.Format(sSQL, iMinute) + sWhere, new Dictionary<string, object> { { "@usertel", sTel }, { "@smscode", sCode } });
         }
     }
 }
