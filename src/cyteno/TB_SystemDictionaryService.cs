@@ -64,7 +64,8 @@ namespace Us.Core.BLL.cyteno
             return V3Basic_UpdateByEntityAPIResult(r);
         }
         public bool KeyIDIsHave(string sKeyID) {
-            string[] sZ = sKeyID.Split("-".ToCharArray());
+            int iSplit = sKeyID.LastIndexOf("-");
+            string[] sZ = new string[] { sKeyID.Substring(0, iSplit), sKeyID.Substring(iSplit + 1) };
             sSQL = "select count(*) from tb_systemdictionary where isdel='0' and CodeID='{0}' and CodeOf='{1}'";
             sSQL = string.Format(sSQL, UsSQLQuote(sZ[0]), UsSQLQuote(sZ[1]));
             sSQL = res.ExecuteSQLScalar(sSQL);
@@ -171,7 +172,7 @@ namespace Us.Core.BLL.cyteno
             for (int i = 0; i < dt.Rows.Count; i++)
             {
 
-                sItem = string.Format(xItem, dt.Rows[i]["id"].ToString(), dt.Rows[i]["CodeName"].ToString());
+                sItem = string.Format(xItem, dt.Rows[i]["id"].ToString(), HttpUtility.HtmlEncode(dt.Rows[i]["CodeName"].ToString()));
                 sResult += sItem + "\r\n";
             }
             return sResult;
@@ -294,19 +295,18 @@ namespace Us.Core.BLL.cyteno
 
             entity.iShowID = entity.iShowID.Ext_ToInt().ToString();
 
-            string sSQLCheck = entity.sCodeID + entity.sCodeOf;
-            sSQLCheck = UsSQLCharSearchBad.UsSQLSearchBadCharV2(sSQLCheck);
+            string sSQLCheck = "codeid='" + UsSQLCharSearchBad.UsSQLSearchBadCharV2(entity.sCodeID) + "' and codeof='" + UsSQLCharSearchBad.UsSQLSearchBadCharV2(entity.sCodeOf) + "'";
 
              var ssCheck = new UsImport_IsExist()
             {
-                ExistSQL = "select ID from tb_systemdictionary where concat_ws('',codeid , codeof)='"+ sSQLCheck + "'",
+                ExistSQL = "select ID from tb_systemdictionary where " + sSQLCheck,
                  MainKey = entity.sCodeID,
                  IsCheckUpdateKey=IsCheckUpdateKey
             };
             APIResult rIsExist = new APIResult();
             rIsExist = UsImport_CheckIsExist(ref ssCheck, null);
-            rIsExist.msg = UsConst.sHTMLAddstr;
             if (rIsExist.result == 0) {
+                rIsExist.msg = UsConst.sHTMLAddstr;
                 if (ssCheck.IsExist == UsImport_DataType.dataok) {
                     entity.iID = null;
                     rIsExist = AddByEntity(entity);

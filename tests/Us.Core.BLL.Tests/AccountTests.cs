@@ -123,6 +123,16 @@ namespace Us.Core.BLL.Tests
         }
 
         [Fact]
+        public void UsRegister_TelWithAQuote_IsCheckedAndRegistered()
+        {
+            string sTel = T + "'";
+            SMSDBTools.UsK_SMS_Insert(sTel.UsSQLBadChar(), "123456");
+            S().UsRegister(new TB_UserInfoV2 { UserTel = sTel, SMSCode = "123456", sUserPwd = "regpw1", sUserName = P });
+            Assert.Equal("1", One("select count(*) from tb_userinfo where usertel='{1}'''"));
+            Assert.Equal("0", One("select isenable from tb_syssmscheck where usertel='{1}'''''"));
+        }
+
+        [Fact]
         public void UsTelSMSGet_StoresOneUnusedCodePerNumberPer5Minutes()
         {
             Assert.Equal(0, S().UsTelSMSGet(Tel(T)).result);

@@ -89,6 +89,14 @@ insert into tb_systembutton(funcid,funcname,fimages,fcode,isenable,showid) value
         }
 
         [Fact]
+        public void LayUIMenu_SelectedIdHoldingTheRolePlaceholderDigits()
+        {
+            Sql("insert into tb_systemmenu(menuid,menuname,parentid,showid,isenable) values('{0}1001','x','0',1,'1');insert into tb_userrolemenu(roleid,menuid,showid) values('{0}r','{0}1001',1)");
+            IKN_Menu_Para para = new IKN_Menu_Para { iType = "2", sRoleID = P + "r", sProductListID = P + "1001" };
+            Assert.Equal("1001", Tree((List<IKN_LayUI_Item>)M.GetLayUIMenu(para).data));
+        }
+
+        [Fact]
         public void LayUIMenu_ItemsCarryButtonsTargetAndUrl()
         {
             Menus();
@@ -164,6 +172,9 @@ insert into tb_systembutton(funcid,funcname,fimages,fcode,isenable,showid) value
             string[] ids = Dicts();
             string s = new TB_SystemDictionaryService().UsOther(K(UsEnumOtherKey.Three, new KCore_SystemDictionary_Add { sCodeOf = P + "c" })).msg;
             Assert.Equal("<li key=\"" + ids[1] + "\">x2</li>\r\n<li key=\"" + ids[0] + "\">x1</li>\r\n", s);
+            Sql("insert into tb_systemdictionary(codeid,codename,codeof) values('4','R&D <1>','{0}e')");
+            s = new TB_SystemDictionaryService().UsOther(K(UsEnumOtherKey.Three, new KCore_SystemDictionary_Add { sCodeOf = P + "e" })).msg;
+            Assert.EndsWith("\">R&amp;D &lt;1&gt;</li>\r\n", s);
         }
 
         [Fact]
@@ -205,7 +216,7 @@ insert into tb_systembutton(funcid,funcname,fimages,fcode,isenable,showid) value
             APIResult r = new TB_UserRoleService().UsOther(K(UsEnumOtherKey.SetSystemMenuRoleID,
                 new KCore_UserRole_Add { sRoleID = P + "r", sMenuID = sMenu.Replace("M", P + "m"), sButtonID = sButton.Replace("M", P + "m") }));
             Assert.Equal(0, r.result);
-            Assert.Equal(sRows, One("select group_concat(concat(menuid,':',showid,':',funcid) order by menuid separator '|') from tb_userrolemenu where isdel='0' and roleid='{0}r' and menuid<>''"));
+            Assert.Equal(sRows, One("select group_concat(concat(menuid,':',showid,':',funcid) order by menuid separator '|') from tb_userrolemenu where isdel='0' and roleid='{0}r'"));
         }
 
         private string[] Roles()

@@ -215,6 +215,10 @@ namespace Us.Core.BLL.Tests
             Assert.Equal(new[] { "z" + sKey }, Col(List(svc, new TB_SystemMenuButton(), new PaginationPage { sSearch = sKey }), "funcid"));
             svc.AddUpdateTB_SystemMenuButton(sMenuID, "");
             Assert.Empty(List(svc, new TB_SystemMenuButton(), new PaginationPage { sSearch = sKey }).Rows);
+            //菜单编号以反斜杠结尾
+            svc.AddUpdateTB_SystemMenuButton(sMenuID + "\\", "x" + sKey);
+            svc.AddUpdateTB_SystemMenuButton(sMenuID + "\\", "z" + sKey);
+            Assert.Equal(new[] { "z" + sKey }, Col(List(svc, new TB_SystemMenuButton(), new PaginationPage { sSearch = sKey }), "funcid"));
         }
 
         [Fact]
@@ -342,7 +346,7 @@ namespace Us.Core.BLL.Tests
         {
             TB_UserInfoBindService svc = new TB_UserInfoBindService();
             string sUserID = "b" + sKey;
-            TB_UserInfoBind oSearch = new TB_UserInfoBind { sUserID = sUserID, sSSOUserID = "s" + sKey, sIsEnable = "1" };
+            TB_UserInfoBind oSearch = new TB_UserInfoBind { sUserID = sUserID, sSSOUserID = "s" + sKey, sIsEnable = "1", sIsDel = "0" };
             DataRow dr = Crud(svc, i => new TB_UserInfoBind { sUserID = sUserID, sBindSSOType = (i + 1).ToString(), sSSOUserID = "s" + sKey, sIsEnable = "1" },
                 oSearch, "sSSOUserName");
             Assert.Equal("微信", dr["bindssotypename"]);

@@ -116,7 +116,7 @@ namespace Us.Core.BLL.cyteno {
 
             Dictionary<string, List<string>> dict = new Dictionary<string, List<string>>();
             sMenuID = sMenuID.Trim(",".ToCharArray());
-            string[] sMenuIDs= sMenuID.Split(",".ToCharArray());
+            string[] sMenuIDs= sMenuID.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < sMenuIDs.Length; i++) {
                 string value = sMenuIDs[i];
                 if (!dict.ContainsKey(value)) dict.Add(value, new List<string>());

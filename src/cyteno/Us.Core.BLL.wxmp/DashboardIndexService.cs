@@ -89,9 +89,8 @@ from (
 select createdate,'0' as k,'0' as isdel from tb_systemlog where logmodel='16'
 union
 select  createdate,'1' as k,isdel from tb_systemlog where logmodel!='16') as mm where isdel='0' 
-and date_format(createdate,'%Y%m%d')>='{0}' and date_format(createdate,'%Y%m%d')<='{1}'";
-            sSQL = string.Format(sSQL, entity.usdates,entity.usdatee);
-            res.ExecuteSQL(sSQL, ref dt);
+and date_format(createdate,'%Y%m%d')>=@usdates and date_format(createdate,'%Y%m%d')<=@usdatee";
+            res.ExecuteSQL(sSQL, ref dt, new Dictionary<string, object> { { "@usdates", entity.usdates }, { "@usdatee", entity.usdatee } });
 
 
             //datefor处理

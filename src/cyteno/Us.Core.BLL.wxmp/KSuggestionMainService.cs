@@ -121,8 +121,8 @@ namespace Us.Core.BLL
         public List<KSuggestion_Item> Get_UserSuggestion(string sKey)
         {
             List<KSuggestion_Item> _list = new List<KSuggestion_Item>();
-            sSQL = @"select DISTINCT {0} as k from tb_userinfo where IsDel='0';";
-            sSQL = string.Format(sSQL, UsSQLCharSearchBad.UsSQLSearchBadCharV2(sKey));
+            sSQL = @"select DISTINCT `{0}` as k from tb_userinfo where IsDel='0';";
+            sSQL = string.Format(sSQL, (sKey ?? "").Replace("`", "``"));
             DataTable dt = new DataTable();
             res.ExecuteSQL(sSQL, ref dt);
             for (int i = 0; i < dt.Rows.Count; i++)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using Us.Core.FrameWork;
 using Us.Core.FrameWork.UsOBasic;
@@ -322,10 +323,9 @@ namespace Us.Core.BLL.cyteno
         private APIResult UsRegisterRun(string sUserTel, string sUserName, string sUserPwd, string sUserEmail, string sOID = "1001", string sUserPic = "/assets5/oem/images/uphoto/default.jpg")
         {
             string sSQL = "";
-            sSQL = "select count(*) from tb_userinfo where UserTel='{0}' and isdel='0'";
-            sSQL = string.Format(sSQL, sUserTel);
+            sSQL = "select count(*) from tb_userinfo where UserTel=@usertel and isdel='0'";
 
-            string result = res.ExecuteSQLScalar(sSQL);
+            string result = res.ExecuteSQLScalar(sSQL, new Dictionary<string, object> { { "@usertel", sUserTel } });
 
             if (result != "0")
             {
@@ -523,7 +523,7 @@ namespace Us.Core.BLL.cyteno
             }
             else
             {
-                if (sGoURL.IndexOf("%2f")>0)
+                if (sGoURL.IndexOf("%2f", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     sGoURL = UsURLTools.UsURLDecode(sGoURL);
                 }

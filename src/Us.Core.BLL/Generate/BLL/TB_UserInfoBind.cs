@@ -36,7 +36,7 @@ namespace Us.Core.BLL.cyteno
 
             sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("UserName", entity.sIsDel, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsDel", entity.sIsDel, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
 
             sSearch += UsSQLCharTools.UsSQLSearchJoin("UserID", entity.sUserID, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
 
@@ -280,7 +280,6 @@ namespace Us.Core.BLL.cyteno
             string sMoveNewFileName = entity.loginid + "-" + UsKGUIDTools.UsGetGUID(32) + sExt;
             string sDirFilePath = sPreDirPath + sMoveNewFileName;
 
-            UserPic = sDirFilePath;//返回最终的文件名
             string sOKFilePath = UsKMapPath.UsPath(sDirFilePath);
             UsKDirTools.UsKDirCheck_FilePath(sOKFilePath, true);
             try
@@ -288,6 +287,7 @@ namespace Us.Core.BLL.cyteno
                 if (File.Exists(sFilePath) == true && UsIsInDir(sFilePath, UsKMapPath.UsPath("/upload/")))
                 {
                     File.Copy(sFilePath, sOKFilePath);
+                    UserPic = sDirFilePath;//复制成功后返回最终的文件名
                     UsKFileTools.UsFileDeletePhysics(sFilePath);
                 }
 

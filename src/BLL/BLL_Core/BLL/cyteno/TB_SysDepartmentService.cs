@@ -169,9 +169,9 @@ select '0','顶级部门','depid','0' ",
             };
             usip.IsCheckUpdateKey = IsCheckUpdateKey;
             apires = UsImport_CheckIsExist(ref usip);
-            apires.msg = UsConst.sHTMLAddstr;
             if (apires.result == 0)
             {
+                apires.msg = UsConst.sHTMLAddstr;
                 switch (usip.IsExist)
                 {
                     case UsImport_DataType.NULL:

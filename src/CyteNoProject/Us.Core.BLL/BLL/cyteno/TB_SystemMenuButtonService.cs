@@ -58,8 +58,8 @@ as IsEnableName
         public void AddUpdateTB_SystemMenuButton(string MenuID, string FuncID) 
         {
 
-            sSQL = "delete from tb_systemmenubutton where MenuID='" + (MenuID ?? "").Replace("'", "''") + "'";
-            res.ExecuteSQL(sSQL);
+            sSQL = "delete from tb_systemmenubutton where MenuID=@menuid";
+            res.ExecuteSQL(sSQL, new Dictionary<string, object> { { "@menuid", MenuID ?? "" } });
             if (!string.IsNullOrEmpty(FuncID))
             {
                 List<object> objList = new List<object>();

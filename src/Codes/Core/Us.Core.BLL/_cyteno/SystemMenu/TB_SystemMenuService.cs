@@ -225,9 +225,9 @@ from tb_systemmenu t where  isdel='0' ";
                 IsCheckUpdateKey = IsCheckUpdateKey
             };
             vv = this.UsImport_CheckIsExist(ref ss);
-            vv.msg = UsConst.sHTMLAddstr;
             if (vv.result == 0)
             {
+                vv.msg = UsConst.sHTMLAddstr;
                 switch (ss.IsExist)
                 {
                     case UsImport_DataType.NeedAdd:
@@ -385,7 +385,7 @@ from tb_systemmenu t where isdel='0' and isenable='1'
 and menuid in(select menuid from tb_userrolemenu where isdel='0' and roleid='1001') {0}
 order by showid asc,id desc";
             sSQL = string.Format(sSQL, sProductList);
-            sSQL = sSQL.Replace("1001", UsSQLValue(para.sRoleID));
+            sSQL = sSQL.Replace("roleid='1001'", "roleid='" + UsSQLValue(para.sRoleID) + "'");
             DataTable dt = new DataTable();
             res.ExecuteSQL(sSQL, ref dt);
 

@@ -159,10 +159,10 @@ namespace Us.Core.BLL.cyteno
                 IsCheckUpdateKey = IsCheckUpdateKey
             };
             _apires = UsImport_CheckIsExist(ref usImport_IsExist);
-            _apires.msg = UsConst.sHTMLAddstr;
             //----------------存在处理
             if (_apires.result == 0)
             {
+                _apires.msg = UsConst.sHTMLAddstr;
                 switch (usImport_IsExist.IsExist)
                 {
                     case UsImport_DataType.NotExist:
