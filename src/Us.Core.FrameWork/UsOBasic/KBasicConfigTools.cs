@@ -123,14 +123,14 @@ namespace Us.Core.FrameWork.UsOBasic
         }
 
         /// <summary>
-        /// 保存系统设置(表与缓存)
+        /// 保存系统设置(表与缓存;未写入表时不改缓存)
         /// </summary>
         public static void Us_Core_Setup_Set_Config_Save(Us_Core_Setup_Set _setup)
         {
             string sSACID = typeof(Us_Core_Setup_Set).Name;
             string sValue = UsJSONTools.SerializeObject(_setup);
-            string sSQL = "update tb_sysrunaddconfig set sacvalue='{1}',updatedate=now() where sacid='{0}' and isdel='0'";
-            if (new UsKDbTools().ExecuteSQL(string.Format(sSQL, sSACID, sValue.Ext_SQLBadChar())) == 0)
+            string sSQL = "update tb_sysrunaddconfig set sacvalue='{1}',updatedate=now() where sacid='{0}' and isdel='0';select row_count()";
+            if (new UsKDbTools().ExecuteSQLScalar(string.Format(sSQL, sSACID, sValue.Ext_SQLBadChar())).Ext_ToInt() > 0)
             {
                 RunAddConfigCache.CacheUpdate(sSACID, sValue);
             }
