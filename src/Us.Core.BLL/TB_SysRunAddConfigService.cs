@@ -36,7 +36,7 @@ namespace Us.Core.BLL
 
             sSearch += UsSQLCharTools.UsSQLSearchJoin("SACName", entity.sSACName);
             sSearch += UsSQLCharTools.UsSQLSearchJoin("SACGroup", entity.sSACGroup);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.Is);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.Equal);
             sSearch += UsSQLCharTools.UsSQLSearchJoin("SACID", entity.sSACID);
             SkySortInit(ref pPage);
             sSearch += UsSearchOrderBy(pPage);
@@ -69,7 +69,7 @@ namespace Us.Core.BLL
         public APIResult GetEntityByEntitySQL(TB_SysRunAddConfig entity)
         {
             sSQL = "select * from tb_sysrunaddconfig where 1=1";
-            sSQL += UsSQLCharTools.UsSQLSearchJoin("sacid", entity.sSACID, UsSQLCharOType.Is, UsSQLCharLType.And, null,true);
+            sSQL += UsSQLCharTools.UsSQLSearchJoin("sacid", entity.sSACID, UsSQLCharOType.Equal, UsSQLCharLType.And, null,true);
             return V3Basic_GetEntityToAPIResult(((TB_SysRunAddConfig)res.GetEntityByEntity(entity, sSQL)));
         }
         /// <summary>
@@ -117,7 +117,7 @@ namespace Us.Core.BLL
             }
 
             sSQL = "select count(*) from tb_sysrunaddconfig where 1=1";
-            sSQL += UsSQLCharTools.UsSQLSearchJoin("sacid", sKeyID,UsSQLCharOType.Is, UsSQLCharLType.And, null, true);
+            sSQL += UsSQLCharTools.UsSQLSearchJoin("sacid", sKeyID,UsSQLCharOType.Equal, UsSQLCharLType.And, null, true);
             sSQL = res.ExecuteSQLScalar(sSQL);
             if (sSQL == "0")
             {

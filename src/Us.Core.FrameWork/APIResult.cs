@@ -74,9 +74,7 @@ namespace Us.Core.FrameWork
     public enum UsEnumOtherKey
     {
         One = 1,
-        one = 1,
         Two = 2,
-        two = 2,
         Three = 3,
         Four = 4,
         UsSwitchChange,

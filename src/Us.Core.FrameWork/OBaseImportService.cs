@@ -275,7 +275,7 @@ namespace Us.Core.FrameWork
                 {
                     dvc = dvh.CreateintConstraint(OperatorType.BETWEEN, int.MinValue.ToString(), int.MaxValue.ToString());
                 }
-                else if (item.type == Us_N_Export_CKType.Input)
+                else if (item.type == Us_N_Export_CKType.CharAndMore)
                 {
                     dvc = dvh.CreateTextLengthConstraint(OperatorType.BETWEEN, item.typemore.iMin.ToString(), item.typemore.iMax.ToString());
                 }

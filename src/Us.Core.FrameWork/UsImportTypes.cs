@@ -55,13 +55,13 @@ namespace Us.Core.FrameWork
     }
 
     /// <summary>
-    /// 存在检查结果：新增、修改、存在不更新（四套名称）
+    /// 存在检查结果：新增、修改、存在不更新
     /// </summary>
     public enum UsImport_DataType
     {
-        NotExist = 0, NULL = 0, NeedAdd = 0, dataok = 0,
-        IsExist = 1, ID = 1, NeedEdit = 1, dataedit = 1,
-        IsExistNoUpdate = 2, Key = 2, Error = 2, datahave = 2
+        NotExist = 0,
+        IsExist = 1,
+        IsExistNoUpdate = 2
     }
 
     /// <summary>
@@ -122,8 +122,8 @@ namespace Us.Core.FrameWork
     /// </summary>
     public enum Us_N_Export_CKType
     {
-        Number = 1, Int = 1, integer = 1,
-        Input = 2, CharAndMore = 2, stringmore = 2, StrNull = 2
+        Int = 1,
+        CharAndMore = 2
     }
 
     /// <summary>
@@ -132,7 +132,7 @@ namespace Us.Core.FrameWork
     public enum Us_N_Export_Enum
     {
         ShowID = 1, ClearToNoColumn = 2,
-        Dictionary = 3, dict = 3, DictionaryByTitle = 3
+        Dictionary = 3
     }
 
     /// <summary>

@@ -9,16 +9,7 @@ namespace Us.Standard.UsTools
     public enum UsSQLCharOType
     {
         Equal = 0,
-        equal = 0,
-        Is = 0,
-        EqualString = 0,
-        FullEQ = 0,
-        UsSQLEqual = 0,
         Like = 1,
-        like = 1,
-        vague = 1,
-        ocontain = 1,
-        UsSQLLike = 1,
         StartLike = 2
     }
 
@@ -27,11 +18,7 @@ namespace Us.Standard.UsTools
     /// </summary>
     public enum UsSQLCharLType
     {
-        And = 0,
-        Normal = 0,
-        String = 0,
-        UsSQLFor = 0,
-        na = 0
+        And = 0
     }
 
     /// <summary>
@@ -39,8 +26,7 @@ namespace Us.Standard.UsTools
     /// </summary>
     public enum UsSQLDateFormat
     {
-        Day_Year = 0,
-        UsSQLAND_Date = 0
+        Day_Year = 0
     }
 
     /// <summary>

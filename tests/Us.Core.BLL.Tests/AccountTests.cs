@@ -255,7 +255,7 @@ namespace Us.Core.BLL.Tests
             Func<int, string, string> save = (iKey, sPic) =>
             {
                 d.userface = sPic;
-                APIResult r = new TB_UserInfoBindService().UsOther(new UsOtherKey { Key = UsEnumOtherKey.two, iKey = iKey, oKey = d });
+                APIResult r = new TB_UserInfoBindService().UsOther(new UsOtherKey { Key = UsEnumOtherKey.Two, iKey = iKey, oKey = d });
                 Assert.Equal(0, r.result);
                 return (string)r.data;
             };
@@ -272,7 +272,7 @@ namespace Us.Core.BLL.Tests
                 Assert.True(File.Exists(UsKMapPath.UsPath(arrPic[i])));
             }
             Assert.False(File.Exists(UsKMapPath.UsPath(arrPic[0])));
-            DataTable dt = (DataTable)new TB_UserInfoBindService().UsOther(new UsOtherKey { Key = UsEnumOtherKey.one, oKey = d }).data;
+            DataTable dt = (DataTable)new TB_UserInfoBindService().UsOther(new UsOtherKey { Key = UsEnumOtherKey.One, oKey = d }).data;
             Assert.Equal(arrPic[1], ((DataRow)Assert.Single(dt.Rows))["ssouserpic"]);
             Assert.Equal("/x.png", save(2, "/x.png"));
             Assert.False(File.Exists(UsKMapPath.UsPath(arrPic[1])));

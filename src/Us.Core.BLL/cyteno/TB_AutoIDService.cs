@@ -121,7 +121,7 @@ namespace Us.Core.BLL.cyteno
             dBCheckTypes.Add(new Us_N_Export_DBCheckType()
             {
                 rname = "autovalue",
-                ctype = Us_N_Export_CKType.Number
+                ctype = Us_N_Export_CKType.Int
             });
             _apires = UsImport_DataCheck(ref dtc, dBCheckTypes);
             _apires = UsImport_CheckIsExist(ref dtc, ref settings, "isexist");
@@ -209,7 +209,7 @@ namespace Us.Core.BLL.cyteno
             us_N_Export.resDB = res;
             us_N_Export.list.Add(new Us_N_Export_Item()
             {
-                type = Us_N_Export_CKType.Input,
+                type = Us_N_Export_CKType.CharAndMore,
                 typemore = new Us_N_Export_CKType_More()
                 {
                     iMin = 2,
@@ -220,7 +220,7 @@ namespace Us.Core.BLL.cyteno
             });
             us_N_Export.list.Add(new Us_N_Export_Item()
             {
-                type = Us_N_Export_CKType.Input,
+                type = Us_N_Export_CKType.CharAndMore,
                 typemore = new Us_N_Export_CKType_More()
                 {
                     iMin = 2,
@@ -231,7 +231,7 @@ namespace Us.Core.BLL.cyteno
             });
             us_N_Export.list.Add(new Us_N_Export_Item()
             {
-                type = Us_N_Export_CKType.Number,
+                type = Us_N_Export_CKType.Int,
                 iColumn = 3
             });
 

@@ -19,14 +19,14 @@ namespace Us.Core.BLL.cyteno
                 ,(select codename from tb_systemdictionary c where c.codeid=t.deptype and codeof='deptype') as deptypename
                 ,(select count(*) from tb_userinfo c where c.isdel='0' and c.depid=t.depid) as ucount
                 from tb_sysdepartment t where isdel='0' ";
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepName", entity.sDepName, UsSQLCharOType.Like, UsSQLCharLType.Normal);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepID", entity.sDepID, UsSQLCharOType.Like, UsSQLCharLType.Normal);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepAliasName", entity.sDepAliasName, UsSQLCharOType.Like, UsSQLCharLType.Normal);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepEName", entity.sDepEName, UsSQLCharOType.Like, UsSQLCharLType.Normal);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepType", entity.sDepType, UsSQLCharOType.EqualString, UsSQLCharLType.Normal);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepName", entity.sDepName, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepID", entity.sDepID, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepAliasName", entity.sDepAliasName, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepEName", entity.sDepEName, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepType", entity.sDepType, UsSQLCharOType.Equal, UsSQLCharLType.And);
             if (entity.sParentID != "0")
             {
-                sSearch += UsSQLCharTools.UsSQLSearchJoin("ParentID", entity.sParentID, UsSQLCharOType.EqualString, UsSQLCharLType.Normal);
+                sSearch += UsSQLCharTools.UsSQLSearchJoin("ParentID", entity.sParentID, UsSQLCharOType.Equal, UsSQLCharLType.And);
             }
             SkySortInit(ref pPage);
             sSearch += UsSearchOrderBy(pPage);
@@ -55,7 +55,7 @@ namespace Us.Core.BLL.cyteno
 ,ifnull((select depname from tb_sysdepartment c where c.isdel='0' and c.depid=t.parentid),'{0}') as parentname 
 from tb_sysdepartment t where  isdel='0' ";
             sSQL = string.Format(sSQL, kwc.oname);
-            sSQL += UsSQLCharTools.UsSQLSearchJoin("ID", dentity.iID, UsSQLCharOType.EqualString, UsSQLCharLType.Normal, null, true);
+            sSQL += UsSQLCharTools.UsSQLSearchJoin("ID", dentity.iID, UsSQLCharOType.Equal, UsSQLCharLType.And, null, true);
             return UsK_SQLToDict(sSQL);
         }
 
@@ -174,17 +174,17 @@ select '0','顶级部门','depid','0' ",
                 apires.msg = UsConst.sHTMLAddstr;
                 switch (usip.IsExist)
                 {
-                    case UsImport_DataType.NULL:
+                    case UsImport_DataType.NotExist:
                         entity.iID = null;
                         apires = AddByEntity(entity);
                         break;
-                    case UsImport_DataType.ID:
+                    case UsImport_DataType.IsExist:
                         entity.iID = usip.ExistValue;
                         entity.sIsDel = "0";
                         apires.msg = UsConst.sHTMLEditstr;
                         apires = UpdateByEntity(entity);
                         break;
-                    case UsImport_DataType.Key:
+                    case UsImport_DataType.IsExistNoUpdate:
                         apires.result = -9;
                         apires.msg = UsConst.sHTMLImportstr;
                         break;
@@ -251,9 +251,9 @@ from tb_sysdepartment t) as newtable where isdel='0' order by parentid asc
                  from tb_sysdepartment where isdel='0' and parentid='0'";
             }
             sSearch = "";
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepID", entity.sDepID, UsSQLCharOType.Like, UsSQLCharLType.Normal);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepName", entity.sDepName, UsSQLCharOType.Like, UsSQLCharLType.Normal);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepType", entity.sDepType, UsSQLCharOType.Like, UsSQLCharLType.Normal);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepID", entity.sDepID, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepName", entity.sDepName, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("DepType", entity.sDepType, UsSQLCharOType.Like, UsSQLCharLType.And);
             sSQL += sSearch;
             DataTable dt = new DataTable();
             res.ExecuteSQL(sSQL, ref dt);

@@ -17,9 +17,9 @@ namespace Us.Core.BLL.cyteno
     ,(select nname from tb_sysnews o where isdel='0' and cast(o.id as char)=t.newsid) as nname 
   from tb_sysnewsflux t where 1=1) as mm where 1=1  ";
             sSQL = string.Format(sSQL, pPage.sMVCUserID);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("NName", entity.sIsDel, UsSQLCharOType.Like, UsSQLCharLType.Normal);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("ONAME", entity.iID, UsSQLCharOType.Like, UsSQLCharLType.Normal);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("UserName", entity.sNewsID, UsSQLCharOType.Like, UsSQLCharLType.Normal);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("NName", entity.sIsDel, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("ONAME", entity.iID, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("UserName", entity.sNewsID, UsSQLCharOType.Like, UsSQLCharLType.And);
             sSearch += UsSQLCharTools.UsSQLSearchJoin_Date_MySQL("CreateDate", entity.dCreateDate, UsSQLDateFormat.Day_Year);
             SkySortInit(ref pPage);
             sSearch += UsSearchOrderBy(pPage);

@@ -22,9 +22,9 @@ namespace Us.Core.BLL.cyteno
   from tb_sysnews t) as newtable where isdel='0' ";
 
             sSQL = string.Format(sSQL, UsSQLQuote(entity.sCreateBy));
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("NName", entity.sNName, UsSQLCharOType.like);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("NName1", entity.sNName1, UsSQLCharOType.like);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("NInfo", entity.sNInfo, UsSQLCharOType.like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("NName", entity.sNName, UsSQLCharOType.Like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("NName1", entity.sNName1, UsSQLCharOType.Like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("NInfo", entity.sNInfo, UsSQLCharOType.Like);
             sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable);
             sSearch += UsSQLCharTools.UsSQLSearchJoin_Date_MySQL("NDate", entity.sNDate);
             SkySortInit(ref pPage);

@@ -20,10 +20,10 @@ namespace Us.Core.BLL.cyteno
 ,(select codename from tb_systemdictionary c where c.codeid=t.isenable and codeof='yesno')  as isenablename
   from tb_systembutton t) as newtable where isdel='0'";
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("FuncID", entity.sFuncID, UsSQLCharOType.like);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("FuncName", entity.sFuncName, UsSQLCharOType.like);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("FCode", entity.sFCode, UsSQLCharOType.like);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("FImages", entity.sFImages, UsSQLCharOType.like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("FuncID", entity.sFuncID, UsSQLCharOType.Like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("FuncName", entity.sFuncName, UsSQLCharOType.Like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("FCode", entity.sFCode, UsSQLCharOType.Like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("FImages", entity.sFImages, UsSQLCharOType.Like);
             sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable);
             SkySortInit(ref pPage);
             sSearch += UsSearchOrderBy(pPage);

@@ -28,9 +28,9 @@ namespace Us.Core.BLL.cyteno
 ,(select codename from tb_systemdictionary c where c.codeid=t.isenable and codeof='yesno') as isenablename
  from tb_systemdictionary t) as newtable where isdel='0'";
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("CodeID", entity.sCodeID, UsSQLCharOType.like);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("CodeName", entity.sCodeName, UsSQLCharOType.like);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("CodeType", entity.sCodeType, UsSQLCharOType.like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("CodeID", entity.sCodeID, UsSQLCharOType.Like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("CodeName", entity.sCodeName, UsSQLCharOType.Like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("CodeType", entity.sCodeType, UsSQLCharOType.Like);
             if (entity.sCodeOf != null && entity.sCodeOf != "0") {
                 sSearch += UsSQLCharTools.UsSQLSearchJoin("CodeOf", entity.sCodeOf);
             }
@@ -238,7 +238,7 @@ namespace Us.Core.BLL.cyteno
             }
 
             List<Us_N_Export_DBCheckType> rchecks = new List<Us_N_Export_DBCheckType>();
-            rchecks.Add(new Us_N_Export_DBCheckType(){ rname="showid",ctype=Us_N_Export_CKType.integer});
+            rchecks.Add(new Us_N_Export_DBCheckType(){ rname="showid",ctype=Us_N_Export_CKType.Int});
             rr = UsImport_DataCheck(ref tableData, rchecks);
 
             //处理是否存在数据的业务逻辑
@@ -307,16 +307,16 @@ namespace Us.Core.BLL.cyteno
             rIsExist = UsImport_CheckIsExist(ref ssCheck, null);
             if (rIsExist.result == 0) {
                 rIsExist.msg = UsConst.sHTMLAddstr;
-                if (ssCheck.IsExist == UsImport_DataType.dataok) {
+                if (ssCheck.IsExist == UsImport_DataType.NotExist) {
                     entity.iID = null;
                     rIsExist = AddByEntity(entity);
-                } else if (ssCheck.IsExist == UsImport_DataType.dataedit) {
+                } else if (ssCheck.IsExist == UsImport_DataType.IsExist) {
                     entity.iID = ssCheck.ExistValue;
                     entity.sIsDel = "0";//恢复的逻辑
                     rIsExist.msg = UsConst.sHTMLEditstr;
                     rIsExist = UpdateByEntity(entity);
 
-                } else if (ssCheck.IsExist == UsImport_DataType.datahave) {
+                } else if (ssCheck.IsExist == UsImport_DataType.IsExistNoUpdate) {
                     rIsExist.result = -9;
                     rIsExist.msg = UsConst.sHTMLImportstr;
                 }
@@ -350,11 +350,11 @@ namespace Us.Core.BLL.cyteno
             //2、校验
             Us_N_ExportSettingBLL uls = new Us_N_ExportSettingBLL();
             uls.resDB = res;
-            uls.list.Add(new Us_N_Export_Item() { type= Us_N_Export_CKType.stringmore,typemore=new Us_N_Export_CKType_More() { iMin=1,iMax=500,CName=K_I18N_Basic.i18n.basic.Dictionary_CodeID},iColumn=0 });
-            uls.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.stringmore, typemore = new Us_N_Export_CKType_More() { iMin=2,iMax=30, CName = K_I18N_Basic.i18n.basic.Dictionary_CodeName }, iColumn = 1 });
-            uls.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.integer, iColumn = 4 });
-            uls.list.Add(new Us_N_Export_Item() { key= Us_N_Export_Enum.dict, ckey= Us_N_Export_Dict.yesno, iColumn = 5 });
-            uls.list.Add(new Us_N_Export_Item() { key= Us_N_Export_Enum.dict, ckey= Us_N_Export_Dict.yesno, iColumn = 6 });
+            uls.list.Add(new Us_N_Export_Item() { type= Us_N_Export_CKType.CharAndMore,typemore=new Us_N_Export_CKType_More() { iMin=1,iMax=500,CName=K_I18N_Basic.i18n.basic.Dictionary_CodeID},iColumn=0 });
+            uls.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.CharAndMore, typemore = new Us_N_Export_CKType_More() { iMin=2,iMax=30, CName = K_I18N_Basic.i18n.basic.Dictionary_CodeName }, iColumn = 1 });
+            uls.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.Int, iColumn = 4 });
+            uls.list.Add(new Us_N_Export_Item() { key= Us_N_Export_Enum.Dictionary, ckey= Us_N_Export_Dict.yesno, iColumn = 5 });
+            uls.list.Add(new Us_N_Export_Item() { key= Us_N_Export_Enum.Dictionary, ckey= Us_N_Export_Dict.yesno, iColumn = 6 });
 
             APIResult rr = UsExport_Interface(ref uxs,uls);
             return rr;

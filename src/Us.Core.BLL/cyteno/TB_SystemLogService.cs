@@ -20,14 +20,14 @@ left join view_login u
 on t.userid= u.userid
  where t.isdel='0'    ";
 
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("t.UserID",entity.sUserID,UsSQLCharOType.UsSQLEqual,UsSQLCharLType.UsSQLFor);
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("RoleID",entity.sUpdateBy,UsSQLCharOType.UsSQLEqual,UsSQLCharLType.UsSQLFor);
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("LogType",entity.sLogType,UsSQLCharOType.UsSQLEqual,UsSQLCharLType.UsSQLFor);
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("LogModel",entity.sLogModel,UsSQLCharOType.UsSQLEqual,UsSQLCharLType.UsSQLFor);
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("UserName",entity.sCreateBy,UsSQLCharOType.UsSQLLike,UsSQLCharLType.UsSQLFor);
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("LogTitle",entity.sLogTitle,UsSQLCharOType.UsSQLLike,UsSQLCharLType.UsSQLFor);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin_Date_MySQL("t.CreateDate", entity.dCreateDate, UsSQLDateFormat.UsSQLAND_Date, "至", UsSQLCharLType.UsSQLFor, false, Us.Standard.UsTools.UsKDBType.UsMySQL);
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("t.OID",pPage.sMVCOID,UsSQLCharOType.UsSQLEqual,UsSQLCharLType.UsSQLFor);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("t.UserID",entity.sUserID,UsSQLCharOType.Equal,UsSQLCharLType.And);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("RoleID",entity.sUpdateBy,UsSQLCharOType.Equal,UsSQLCharLType.And);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("LogType",entity.sLogType,UsSQLCharOType.Equal,UsSQLCharLType.And);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("LogModel",entity.sLogModel,UsSQLCharOType.Equal,UsSQLCharLType.And);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("UserName",entity.sCreateBy,UsSQLCharOType.Like,UsSQLCharLType.And);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("LogTitle",entity.sLogTitle,UsSQLCharOType.Like,UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin_Date_MySQL("t.CreateDate", entity.dCreateDate, UsSQLDateFormat.Day_Year, "至", UsSQLCharLType.And, false, Us.Standard.UsTools.UsKDBType.UsMySQL);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("t.OID",pPage.sMVCOID,UsSQLCharOType.Equal,UsSQLCharLType.And);
             
 
             
@@ -94,14 +94,14 @@ on t.userid= u.userid
 
             sSQL = @"select id,isdel,userid,createdate,logtitle,oid,logtype,logmodel from tb_systemlog t where isdel='0' ";
 
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("t.UserID",entity.sUserID,UsSQLCharOType.UsSQLEqual,UsSQLCharLType.UsSQLFor);
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("RoleID",entity.sUpdateBy,UsSQLCharOType.UsSQLEqual,UsSQLCharLType.UsSQLFor);
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("LogType",entity.sLogType,UsSQLCharOType.UsSQLEqual,UsSQLCharLType.UsSQLFor);
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("LogModel",entity.sLogModel,UsSQLCharOType.UsSQLEqual,UsSQLCharLType.UsSQLFor);
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("UserName",entity.sCreateBy,UsSQLCharOType.UsSQLLike,UsSQLCharLType.UsSQLFor);
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("LogTitle",entity.sLogTitle,UsSQLCharOType.UsSQLLike,UsSQLCharLType.UsSQLFor);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin_Date_MySQL("t.CreateDate", entity.dCreateDate, UsSQLDateFormat.UsSQLAND_Date, "至", UsSQLCharLType.UsSQLFor, false, Us.Standard.UsTools.UsKDBType.UsMySQL);
-            sSearch+=UsSQLCharTools.UsSQLSearchJoin("t.OID",pPage.sMVCOID,UsSQLCharOType.UsSQLEqual,UsSQLCharLType.UsSQLFor);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("t.UserID",entity.sUserID,UsSQLCharOType.Equal,UsSQLCharLType.And);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("RoleID",entity.sUpdateBy,UsSQLCharOType.Equal,UsSQLCharLType.And);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("LogType",entity.sLogType,UsSQLCharOType.Equal,UsSQLCharLType.And);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("LogModel",entity.sLogModel,UsSQLCharOType.Equal,UsSQLCharLType.And);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("UserName",entity.sCreateBy,UsSQLCharOType.Like,UsSQLCharLType.And);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("LogTitle",entity.sLogTitle,UsSQLCharOType.Like,UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin_Date_MySQL("t.CreateDate", entity.dCreateDate, UsSQLDateFormat.Day_Year, "至", UsSQLCharLType.And, false, Us.Standard.UsTools.UsKDBType.UsMySQL);
+            sSearch+=UsSQLCharTools.UsSQLSearchJoin("t.OID",pPage.sMVCOID,UsSQLCharOType.Equal,UsSQLCharLType.And);
             
             SkySortInit(ref pPage);
             sSearch+=UsSearchOrderBy(pPage);

@@ -31,16 +31,16 @@ namespace Us.Core.BLL.cyteno
 ,(select count(*) from tb_systemmenu_add c where c.isdel='0' and c.matype='1' and c.menuid=t.menuid) as ccount
  from tb_systemmenu t) as newtable where isdel='0'";
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("MenuName", entity.sMenuName, UsSQLCharOType.vague, UsSQLCharLType.na);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.equal, UsSQLCharLType.na);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("MTarget", entity.sMTarget, UsSQLCharOType.equal, UsSQLCharLType.na);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("MNURL", entity.sMNURL, UsSQLCharOType.vague, UsSQLCharLType.na);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("MToolTip", entity.sMToolTip, UsSQLCharOType.vague, UsSQLCharLType.na);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("MenuName", entity.sMenuName, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.Equal, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("MTarget", entity.sMTarget, UsSQLCharOType.Equal, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("MNURL", entity.sMNURL, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("MToolTip", entity.sMToolTip, UsSQLCharOType.Like, UsSQLCharLType.And);
 
             //树的SQL条件
             if (entity.sParentID != null && entity.sParentID != "0")
             {
-                sSearch += UsSQLCharTools.UsSQLSearchJoin("ParentID", entity.sParentID, UsSQLCharOType.equal, UsSQLCharLType.na);
+                sSearch += UsSQLCharTools.UsSQLSearchJoin("ParentID", entity.sParentID, UsSQLCharOType.Equal, UsSQLCharLType.And);
             }
 
             //处理Skyui 前端界面限制建工作表单排序问题
@@ -70,7 +70,7 @@ namespace Us.Core.BLL.cyteno
             sSQL = @"select *
 ,ifnull((select MenuName from tb_systemmenu c where c.isdel='0' and c.MenuID=t.parentid),'顶级菜单') as parentname 
 from tb_systemmenu t where  isdel='0' ";
-            sSQL += UsSQLCharTools.UsSQLSearchJoin("ID", objSql.iID, UsSQLCharOType.equal, UsSQLCharLType.na, null, true);
+            sSQL += UsSQLCharTools.UsSQLSearchJoin("ID", objSql.iID, UsSQLCharOType.Equal, UsSQLCharLType.And, null, true);
             return base.UsK_SQLToDict(sSQL);
         }
         public APIResult AddByEntity(TB_SystemMenu entity)
@@ -230,19 +230,19 @@ from tb_systemmenu t where  isdel='0' ";
                 vv.msg = UsConst.sHTMLAddstr;
                 switch (ss.IsExist)
                 {
-                    case UsImport_DataType.NeedAdd:
+                    case UsImport_DataType.NotExist:
                         entity.iID = null;
                         entity.sMenuID = KAutoIDTools.UsGetAutoID("MenuID");
                         entity.sMGUID = UsKGUIDTools.UsGetGUID(32);
                         vv = this.AddByEntity(entity);
                         break;
-                    case UsImport_DataType.NeedEdit:
+                    case UsImport_DataType.IsExist:
                         entity.iID = ss.ExistValue;
                         entity.sIsDel = "0";
                         vv.msg = UsConst.sHTMLEditstr;
                         vv = this.UpdateByEntity(entity);
                         break;
-                    case UsImport_DataType.Error:
+                    case UsImport_DataType.IsExistNoUpdate:
                         vv.result = -9; vv.msg = UsConst.sHTMLImportstr; break;
                 }
             }
@@ -274,11 +274,11 @@ from tb_systemmenu t where  isdel='0' ";
             Us_N_ExportSettingBLL Twhere = new Us_N_ExportSettingBLL();
             Twhere.resDB = res;
             Twhere.list.Add(new Us_N_Export_Item() { key = Us_N_Export_Enum.ClearToNoColumn, iColumn = 3, ext = "1001" });
-            Twhere.list.Add(new Us_N_Export_Item() { key = Us_N_Export_Enum.DictionaryByTitle, ckey = Us_N_Export_Dict.yesno, iColumn = 5 });
-            Twhere.list.Add(new Us_N_Export_Item() { key = Us_N_Export_Enum.DictionaryByTitle, ckey = Us_N_Export_Dict.mtarget, iColumn = 6 });
+            Twhere.list.Add(new Us_N_Export_Item() { key = Us_N_Export_Enum.Dictionary, ckey = Us_N_Export_Dict.yesno, iColumn = 5 });
+            Twhere.list.Add(new Us_N_Export_Item() { key = Us_N_Export_Enum.Dictionary, ckey = Us_N_Export_Dict.mtarget, iColumn = 6 });
             Twhere.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.Int, iColumn = 4 });
-            Twhere.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.StrNull, typemore = new Us_N_Export_CKType_More() { iMin = 1, iMax = 8, CName = "菜单编号" }, iColumn = 0 });
-            Twhere.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.StrNull, typemore = new Us_N_Export_CKType_More() { iMin = 2, iMax = 30, CName = "菜单名称" }, iColumn = 2 });
+            Twhere.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.CharAndMore, typemore = new Us_N_Export_CKType_More() { iMin = 1, iMax = 8, CName = "菜单编号" }, iColumn = 0 });
+            Twhere.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.CharAndMore, typemore = new Us_N_Export_CKType_More() { iMin = 2, iMax = 30, CName = "菜单名称" }, iColumn = 2 });
             sOBJ.ExpSetting = ImpOut;
             APIResult vv = base.UsExport_Interface(ref sOBJ, Twhere);
             return vv;
@@ -295,21 +295,21 @@ from tb_systemmenu t where  isdel='0' ";
                  from tb_systemmenu where isdel='0' 
                  ";
             sSearch = "";
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("MenuID", entity.sMenuID, UsSQLCharOType.vague, UsSQLCharLType.na);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("MenuName", entity.sMenuName, UsSQLCharOType.vague, UsSQLCharLType.na);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("MTarget", entity.sMTarget, UsSQLCharOType.vague, UsSQLCharLType.na);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("MenuID", entity.sMenuID, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("MenuName", entity.sMenuName, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("MTarget", entity.sMTarget, UsSQLCharOType.Like, UsSQLCharLType.And);
 
             if (Key.Key == UsEnumOtherKey.ZTreeSelectLoad || Key.Key == UsEnumOtherKey.ZTreeSelect2Load)
             {
                 entity.sIsEnable = "1";
-                sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.equal, UsSQLCharLType.na);
+                sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.Equal, UsSQLCharLType.And);
                 //只显示角色具有权限的菜单
                 sSearch += "and menuid in(select menuid from tb_userrolemenu where isdel='0' and roleid='" + UsSQLValue(Key.oKey.ToString()) + "')";
             }
             else if (Key.Key == UsEnumOtherKey.ZTreeSelectLoadMove)
             {
                 entity.sIsEnable = "1";
-                sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.equal, UsSQLCharLType.na);
+                sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.Equal, UsSQLCharLType.And);
             }
             sSQL += sSearch;
             sSQL += " order by showid asc,id desc";

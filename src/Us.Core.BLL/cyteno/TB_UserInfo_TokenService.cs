@@ -21,9 +21,9 @@ namespace Us.Core.BLL.cyteno {
             sSQL = @"select * from (select * ,
 (select username from tb_userinfo c where c.isdel='0' and c.userid=t.userid) as username
  from tb_userinfo_token t where  isdel='0') as newtable where 1=1 ";
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("Token", entity.sTokenInfo, UsSQLCharOType.Like, UsSQLCharLType.String);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("LoginID", entity.sLoginID, UsSQLCharOType.Like, UsSQLCharLType.String);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("UserName", entity.sUserID, UsSQLCharOType.Like, UsSQLCharLType.String);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("Token", entity.sTokenInfo, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("LoginID", entity.sLoginID, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("UserName", entity.sUserID, UsSQLCharOType.Like, UsSQLCharLType.And);
 
             pPage.sSearch = sSearch;
             SkySortInit(ref pPage);
@@ -67,7 +67,7 @@ namespace Us.Core.BLL.cyteno {
         public bool KeyIDIsHave(string sKeyID) {
             if(string.IsNullOrEmpty(sKeyID)) return false;
             sSQL = "select count(*) from tb_userinfo_token where 1=1 ";
-            sSQL += UsSQLCharTools.UsSQLSearchJoin("Token", sKeyID, UsSQLCharOType.Equal, UsSQLCharLType.String, null, true, true);
+            sSQL += UsSQLCharTools.UsSQLSearchJoin("Token", sKeyID, UsSQLCharOType.Equal, UsSQLCharLType.And, null, true, true);
             sSQL = res.ExecuteSQLScalar(sSQL);
             if (sSQL == "0") {
                 return false;

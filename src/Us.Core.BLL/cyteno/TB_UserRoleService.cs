@@ -28,9 +28,9 @@ namespace Us.Core.BLL.cyteno {
 ,(select codename from tb_systemdictionary c where c.codeid=t.isenable and codeof='yesno') as isenablename
 ,(select  codename from tb_systemdictionary c where c.codeid=t.roletype and codeof='rstate') as roletypename
                 from tb_userrole t where isdel='0' ) as mm where 1=1 ";
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("RoleID", entity.sRoleID, UsSQLCharOType.Like, UsSQLCharLType.String);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("RoleName", entity.sRoleName, UsSQLCharOType.Like, UsSQLCharLType.String);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.Equal, UsSQLCharLType.String);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("RoleID", entity.sRoleID, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("RoleName", entity.sRoleName, UsSQLCharOType.Like, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
             pPage.sSearch = sSearch;
             SkySortInit(ref pPage);

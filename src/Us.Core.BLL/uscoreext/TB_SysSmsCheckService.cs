@@ -17,11 +17,11 @@ namespace Us.Core.BLL.uscoreext
 ,(select codename from tb_systemdictionary c where c.codeid=t.isenable and codeof='yesno') as isenablename
  from tb_syssmscheck t) as newtable where isdel='0'";
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("UserID", entity.sUserID, UsSQLCharOType.ocontain);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("UserTel", entity.sUserTel, UsSQLCharOType.ocontain);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("SmsCode", entity.sSmsCode, UsSQLCharOType.ocontain);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.ocontain);
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("SmsInfo", entity.sSmsInfo, UsSQLCharOType.ocontain);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("UserID", entity.sUserID, UsSQLCharOType.Like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("UserTel", entity.sUserTel, UsSQLCharOType.Like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("SmsCode", entity.sSmsCode, UsSQLCharOType.Like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.Like);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("SmsInfo", entity.sSmsInfo, UsSQLCharOType.Like);
 
             SkySortInit(ref pPage);
             sSearch += UsSearchOrderBy(pPage);

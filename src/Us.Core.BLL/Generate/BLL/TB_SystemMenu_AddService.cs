@@ -25,11 +25,11 @@ namespace Us.Core.BLL.cyteno
 
             sSearch = "";
             //附加搜索条件
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("maname", entity.sMAName, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("maname", entity.sMAName, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("maurl", entity.sMAURL, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("maurl", entity.sMAURL, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("menuid", entity.sMenuID, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("menuid", entity.sMenuID, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
             sSearch += UsSQLCharTools.UsSQLSearchJoin("matype", entity.sMAType, UsSQLCharOType.Like, UsSQLCharLType.And);
 

@@ -24,15 +24,15 @@ namespace Us.Core.BLL.cyteno
 ,(select codeName from tb_systemdictionary C Where C.CodeID=T.IsEnable and CodeOf='YesNo') as IsEnableName
 ,(select codeName from tb_systemdictionary C Where C.CodeID=T.mtarget and CodeOf='MTarget') as mtargetName
  from tb_systemtools T) as newtable where isdel='0' ";
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("TName", entity.sTName, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("TName", entity.sTName, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("ToolsID", entity.sToolsID, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("ToolsID", entity.sToolsID, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("MTarget", entity.sMTarget, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("MTarget", entity.sMTarget, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("RoleID", entity.sRoleID, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("RoleID", entity.sRoleID, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
             //分页排序
             SkySortInit(ref pPage);

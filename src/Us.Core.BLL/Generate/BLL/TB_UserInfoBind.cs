@@ -26,19 +26,19 @@ namespace Us.Core.BLL.cyteno
  from tb_userinfobind t) as newtable where isdel='0'
 
  ";
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("BindSSOType", entity.sBindSSOType, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("BindSSOType", entity.sBindSSOType, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("SSOUserID", entity.sSSOUserID, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("SSOUserID", entity.sSSOUserID, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("SSOUserName", entity.sSSOUserName, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("SSOUserName", entity.sSSOUserName, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("SSOUserPic", entity.sSSOUserPic, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("SSOUserPic", entity.sSSOUserPic, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsEnable", entity.sIsEnable, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsDel", entity.sIsDel, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("IsDel", entity.sIsDel, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("UserID", entity.sUserID, UsSQLCharOType.FullEQ, UsSQLCharLType.And);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("UserID", entity.sUserID, UsSQLCharOType.Equal, UsSQLCharLType.And);
 
             //分页排序
             SkySortInit(ref pPage);
@@ -143,12 +143,12 @@ namespace Us.Core.BLL.cyteno
         {
             switch (Key.Key)
             {
-                case UsEnumOtherKey.one:
+                case UsEnumOtherKey.One:
                     {
                         _apiresult = UsOther_Face_Get((UserInfoBind_Data)Key.oKey);
                     }
                     break;
-                case UsEnumOtherKey.two:
+                case UsEnumOtherKey.Two:
                     {
                         _apiresult = UsOther_Face_Save(Key);
                     }
@@ -172,9 +172,9 @@ namespace Us.Core.BLL.cyteno
         {
 
             sSQL = "select userid,ssouserid,ssouserpic from tb_userinfobind where isdel='0'";
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("bindssotype", entity.btype.ToString(), UsSQLCharOType.FullEQ, UsSQLCharLType.And,null,true,true);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("bindssotype", entity.btype.ToString(), UsSQLCharOType.Equal, UsSQLCharLType.And,null,true,true);
 
-            sSearch += UsSQLCharTools.UsSQLSearchJoin("userid", entity.userid.ToString(), UsSQLCharOType.FullEQ, UsSQLCharLType.And,null,true,true);
+            sSearch += UsSQLCharTools.UsSQLSearchJoin("userid", entity.userid.ToString(), UsSQLCharOType.Equal, UsSQLCharLType.And,null,true,true);
 
             if (entity.isself == false)
             {
