@@ -60,7 +60,7 @@ namespace Us.Core.BLL
         /// <param name="entity"></param>
         public APIResult GetEntityByEntity(TB_SysRunAddConfig entity)
         {
-            return V3Basic_GetEntityToAPIResult(((TB_SysRunAddConfig)res.GetEntityByEntity(entity)));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         /// <summary>
         /// 查询一个实体
@@ -70,7 +70,7 @@ namespace Us.Core.BLL
         {
             sSQL = "select * from tb_sysrunaddconfig where 1=1";
             sSQL += UsSQLCharTools.UsSQLSearchJoin("sacid", entity.sSACID, UsSQLCharOType.Equal, UsSQLCharLType.And, null,true);
-            return V3Basic_GetEntityToAPIResult(((TB_SysRunAddConfig)res.GetEntityByEntity(entity, sSQL)));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity, sSQL));
         }
         /// <summary>
         /// 增加一个 

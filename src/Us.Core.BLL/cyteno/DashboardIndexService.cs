@@ -53,7 +53,7 @@ namespace Us.Core.BLL.cyteno
 ";
             DataTable dt = new DataTable();
             res.ExecuteSQL(sSQL, ref dt);
-            _apiresult.data = (DataTable)dt;
+            _apiresult.data = dt;
             return _apiresult;
         }
 

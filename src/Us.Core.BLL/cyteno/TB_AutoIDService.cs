@@ -40,14 +40,14 @@ namespace Us.Core.BLL.cyteno
         /// </summary>
         public APIResult GetEntityByEntity(TB_AutoID entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_AutoID)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         /// <summary>
         /// 通过实体获取实体 - 自定义SQL
         /// </summary>
         public APIResult GetEntityByEntitySQL(TB_AutoID entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_AutoID)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         /// <summary>
         /// 通过实体进行添加

@@ -33,7 +33,7 @@ namespace Us.Core.BLL.cyteno
         /// </summary>
         public APIResult GetEntityByEntity(TB_SysCollection entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SysCollection)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         /// <summary>
         /// 通过实体获取实体 - 自定义SQL
@@ -41,7 +41,7 @@ namespace Us.Core.BLL.cyteno
         public APIResult GetEntityByEntitySQL(TB_SysCollection entity)
         {
             sSQL = "select * from tb_syscollection where CKey='" + UsSqlEscape(entity.sCKey) + "'";
-            return V3Basic_GetEntityToAPIResult((TB_SysCollection)res.GetEntityByEntity(entity, sSQL));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity, sSQL));
         }
         /// <summary>
         /// 通过实体进行添加

@@ -39,12 +39,12 @@ namespace Us.Core.BLL.cyteno
 
         public APIResult GetEntityByEntity(TB_SysDepartment entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SysDepartment)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
 
         public APIResult GetEntityByEntitySQL(TB_SysDepartment entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SysDepartment)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
 
         public APIResult V5_GetEntityByEntityObj(object entity)

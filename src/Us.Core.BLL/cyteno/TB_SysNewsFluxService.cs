@@ -32,12 +32,12 @@ namespace Us.Core.BLL.cyteno
 
         public APIResult GetEntityByEntity(TB_SysNewsFlux entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SysNewsFlux)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
 
         public APIResult GetEntityByEntitySQL(TB_SysNewsFlux entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SysNewsFlux)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
 
         public APIResult AddByEntity(TB_SysNewsFlux entity)

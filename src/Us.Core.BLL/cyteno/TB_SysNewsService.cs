@@ -37,10 +37,10 @@ namespace Us.Core.BLL.cyteno
         }
         public APIResult GetEntityByEntity(TB_SysNews entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SysNews)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult GetEntityByEntitySQL(TB_SysNews entity) {
-            return V3Basic_GetEntityToAPIResult((TB_SysNews)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult AddByEntity(TB_SysNews entity) {
             int r=res.AddByEntity(entity);

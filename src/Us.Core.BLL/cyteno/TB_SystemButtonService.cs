@@ -35,10 +35,10 @@ namespace Us.Core.BLL.cyteno
         }
         public APIResult GetEntityByEntity(TB_SystemButton entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SystemButton)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult GetEntityByEntitySQL(TB_SystemButton entity) {
-            return V3Basic_GetEntityToAPIResult((TB_SystemButton)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult AddByEntity(TB_SystemButton entity) {
             if (KeyIDIsHave(entity.sFCode)) {

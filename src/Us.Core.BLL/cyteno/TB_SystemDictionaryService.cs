@@ -46,10 +46,10 @@ namespace Us.Core.BLL.cyteno
         }
         public APIResult GetEntityByEntity(TB_SystemDictionary entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SystemDictionary)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult GetEntityByEntitySQL(TB_SystemDictionary entity) {
-            return V3Basic_GetEntityToAPIResult((TB_SystemDictionary)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult AddByEntity(TB_SystemDictionary entity) {
             if (KeyIDIsHave(entity.sCodeID + "-" + entity.sCodeOf)) {

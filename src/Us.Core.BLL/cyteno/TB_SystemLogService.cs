@@ -43,11 +43,11 @@ on t.userid= u.userid
 
         public APIResult GetEntityByEntity(TB_SystemLog entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SystemLog)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult GetEntityByEntitySQL(TB_SystemLog entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SystemLog)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult AddByEntity(TB_SystemLog entity)
         {

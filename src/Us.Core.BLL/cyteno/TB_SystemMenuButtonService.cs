@@ -36,11 +36,11 @@ as IsEnableName
 
         public APIResult GetEntityByEntity(TB_SystemMenuButton entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SystemMenuButton)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult GetEntityByEntitySQL(TB_SystemMenuButton entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SystemMenuButton)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult AddByEntity(TB_SystemMenuButton entity)
         {

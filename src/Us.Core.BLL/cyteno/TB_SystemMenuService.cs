@@ -57,11 +57,11 @@ namespace Us.Core.BLL.cyteno
         }
         public APIResult GetEntityByEntity(TB_SystemMenu entity)
         {
-            return base.V3Basic_GetEntityToAPIResult(((TB_SystemMenu)res.GetEntityByEntity(entity)));
+            return base.V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult GetEntityByEntitySQL(TB_SystemMenu entity)
         {
-            return base.V3Basic_GetEntityToAPIResult(((TB_SystemMenu)res.GetEntityByEntity(entity)));
+            return base.V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult V5_GetEntityByEntityObj(object entity)
         {

@@ -39,10 +39,10 @@ namespace Us.Core.BLL.cyteno {
         /// <param name="entity"></param>
         /// <returns></returns>
         public APIResult GetEntityByEntity(TB_UserInfo_Token entity) {
-            return V3Basic_GetEntityToAPIResult((TB_UserInfo_Token)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult GetEntityByEntitySQL(TB_UserInfo_Token entity) {
-            return V3Basic_GetEntityToAPIResult((TB_UserInfo_Token)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         /// <summary>
         /// 新增对象

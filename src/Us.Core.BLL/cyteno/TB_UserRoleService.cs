@@ -46,10 +46,10 @@ namespace Us.Core.BLL.cyteno {
         /// <param name="entity"></param>
         /// <returns></returns>
         public APIResult GetEntityByEntity(TB_UserRole entity) {
-            return V3Basic_GetEntityToAPIResult((TB_UserRole)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult GetEntityByEntitySQL(TB_UserRole entity) {
-            return V3Basic_GetEntityToAPIResult((TB_UserRole)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         /// <summary>
         /// 新增对象

@@ -49,12 +49,12 @@ namespace Us.Core.BLL.cyteno
 
         public APIResult GetEntityByEntity(TB_SystemMenu_Add entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SystemMenu_Add)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
 
         public APIResult GetEntityByEntitySQL(TB_SystemMenu_Add entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SystemMenu_Add)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult AddByEntity(TB_SystemMenu_Add entity)
         {

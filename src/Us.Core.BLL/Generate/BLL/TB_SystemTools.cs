@@ -48,12 +48,12 @@ namespace Us.Core.BLL.cyteno
 
         public APIResult GetEntityByEntity(TB_SystemTools entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SystemTools)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
 
         public APIResult GetEntityByEntitySQL(TB_SystemTools entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_SystemTools)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult AddByEntity(TB_SystemTools entity)
         {

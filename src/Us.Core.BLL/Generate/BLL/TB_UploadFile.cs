@@ -37,12 +37,12 @@ namespace Us.Core.BLL.cyteno
         public APIResult GetEntityByEntity(TB_UploadFile entity)
         {
 
-            return V3Basic_GetEntityToAPIResult((TB_UploadFile)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
 
         public APIResult GetEntityByEntitySQL(TB_UploadFile entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_UploadFile)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult AddByEntity(TB_UploadFile entity)
         {

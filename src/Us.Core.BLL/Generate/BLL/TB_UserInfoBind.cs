@@ -54,12 +54,12 @@ namespace Us.Core.BLL.cyteno
 
         public APIResult GetEntityByEntity(TB_UserInfoBind entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_UserInfoBind)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
 
         public APIResult GetEntityByEntitySQL(TB_UserInfoBind entity)
         {
-            return V3Basic_GetEntityToAPIResult((TB_UserInfoBind)res.GetEntityByEntity(entity));
+            return V3Basic_GetEntityToAPIResult(res.GetEntityByEntity(entity));
         }
         public APIResult AddByEntity(TB_UserInfoBind entity)
         {
