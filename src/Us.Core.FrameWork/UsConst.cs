@@ -10,7 +10,7 @@ namespace Us.Core.FrameWork
         public const string sHTMLImportstr = "数据已存在，未导入";
         public const string sHTMLSaveSuccessstr = "保存成功";
         public const string sHTMLSuccessstr = "成功";
-        public const string sHTMLDetelestr = "删除";
+        public const string sHTMLDeletestr = "删除";
     }
 
     /// <summary>

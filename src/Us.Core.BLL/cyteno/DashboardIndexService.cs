@@ -94,8 +94,7 @@ and date_format(createdate,'%Y%m%d')>=@usdates and date_format(createdate,'%Y%m%
 
 
             //datefor处理
-            Us_Dashboard_Info usdi = new Us_Dashboard_Info();
-            usdi = UsAnalyTools.UsAnaly_Dashboard_Date_Run(entity, usg, dt);
+            Us_Dashboard_Info usdi = UsAnalyTools.UsAnaly_Dashboard_Date_Run(entity, usg, dt);
             
              
 

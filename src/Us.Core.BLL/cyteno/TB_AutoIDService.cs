@@ -192,7 +192,7 @@ namespace Us.Core.BLL.cyteno
             {
                 isImport = false,
             };
-            settings.ResolverSettings.ContractResolver = new UsContractResolver1();
+            settings.ResolverSettings.ContractResolver = new UsAutoIDContractResolver();
 
             UsImportSet_ImpOut settingsOut = new UsImportSet_ImpOut()
             {
@@ -240,7 +240,7 @@ namespace Us.Core.BLL.cyteno
         }
         #endregion
         #region 专对导入导出的服务
-        private class UsContractResolver1 : UsImportContractResolverDefault
+        private class UsAutoIDContractResolver : UsImportContractResolverDefault
         {
             public override void Def_EXP_DataTableUpdate(ref DataTable dt)
             {

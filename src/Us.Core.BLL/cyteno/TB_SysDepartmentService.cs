@@ -103,7 +103,7 @@ from tb_sysdepartment t where  isdel='0' ";
             string sFilePath = entity.iID;
             DataTable dt = UsToolsExcel2DataTable(sFilePath);
             UsImportSet_Object ipold = new UsImportSet_Object();
-            UsImportSet_ImpIn sipiold = new UsImportSet_ImpIn
+            UsImportSet_ImpIn sipi = new UsImportSet_ImpIn
             {
                 FieldChina = "部门编号,部门名称,隶属部门,部门别名,英文名称,部门类型,显示顺序,部门领导,部门备注",
                 FieldEnglish = "depid,depname,parentid,depaliasname,depename,deptype,showid,depleader,depinfo",
@@ -116,8 +116,7 @@ select '0','顶级部门','depid','0' ",
                 RowIsExistKey = "depid",
                 RowClearKey = ""
             };
-            sipiold.IsCheckUpdateKey = IsCheckUpdateKey;
-            UsImportSet_ImpIn sipi = sipiold;
+            sipi.IsCheckUpdateKey = IsCheckUpdateKey;
             sipi.FieldChina = K_I18N_Basic.i18n.basic.Department_Import_China;
             ipold.ImpSetting = sipi;
             apires = UsImport_TitleCToEName(ref dt, ref ipold);
@@ -201,7 +200,7 @@ select '0','顶级部门','depid','0' ",
         {
             UsImportSet_Object ipold = new UsImportSet_Object();
             ipold.isImport = false;
-            UsImportSet_ImpOut sexportold = new UsImportSet_ImpOut
+            UsImportSet_ImpOut sexport = new UsImportSet_ImpOut
             {
                 sShowName = sTitle,
                 FieldChina = "部门编号,部门名称,隶属部门,部门别名,英文名称,部门类型,显示顺序,部门领导,部门备注",
@@ -214,9 +213,8 @@ select * from (select *
 from tb_sysdepartment t) as newtable where isdel='0' order by parentid asc
 						"
             };
-            UsImportSet_ImpOut sexportnew = sexportold;
-            sexportnew.FieldChina = K_I18N_Basic.i18n.basic.Department_Import_China;
-            ipold.ExpSetting = sexportnew;
+            sexport.FieldChina = K_I18N_Basic.i18n.basic.Department_Import_China;
+            ipold.ExpSetting = sexport;
             Us_N_ExportSettingBLL exportBLL = new Us_N_ExportSettingBLL
             {
                 resDB = res

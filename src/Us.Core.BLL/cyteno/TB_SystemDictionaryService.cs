@@ -303,8 +303,7 @@ namespace Us.Core.BLL.cyteno
                  MainKey = entity.sCodeID,
                  IsCheckUpdateKey=IsCheckUpdateKey
             };
-            APIResult rIsExist = new APIResult();
-            rIsExist = UsImport_CheckIsExist(ref ssCheck, null);
+            APIResult rIsExist = UsImport_CheckIsExist(ref ssCheck, null);
             if (rIsExist.result == 0) {
                 rIsExist.msg = UsConst.sHTMLAddstr;
                 if (ssCheck.IsExist == UsImport_DataType.NotExist) {

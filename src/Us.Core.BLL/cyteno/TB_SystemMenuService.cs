@@ -271,16 +271,16 @@ from tb_systemmenu t where  isdel='0' ";
             };
 
             ImpOut.FieldChina = Us.Core.FrameWork.UsOBasic.K_I18N_Basic.i18n.basic.Menu_Import_China;
-            Us_N_ExportSettingBLL Twhere = new Us_N_ExportSettingBLL();
-            Twhere.resDB = res;
-            Twhere.list.Add(new Us_N_Export_Item() { key = Us_N_Export_Enum.ClearToNoColumn, iColumn = 3, ext = "1001" });
-            Twhere.list.Add(new Us_N_Export_Item() { key = Us_N_Export_Enum.Dictionary, ckey = Us_N_Export_Dict.yesno, iColumn = 5 });
-            Twhere.list.Add(new Us_N_Export_Item() { key = Us_N_Export_Enum.Dictionary, ckey = Us_N_Export_Dict.mtarget, iColumn = 6 });
-            Twhere.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.Int, iColumn = 4 });
-            Twhere.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.CharAndMore, typemore = new Us_N_Export_CKType_More() { iMin = 1, iMax = 8, CName = "菜单编号" }, iColumn = 0 });
-            Twhere.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.CharAndMore, typemore = new Us_N_Export_CKType_More() { iMin = 2, iMax = 30, CName = "菜单名称" }, iColumn = 2 });
+            Us_N_ExportSettingBLL exportBLL = new Us_N_ExportSettingBLL();
+            exportBLL.resDB = res;
+            exportBLL.list.Add(new Us_N_Export_Item() { key = Us_N_Export_Enum.ClearToNoColumn, iColumn = 3, ext = "1001" });
+            exportBLL.list.Add(new Us_N_Export_Item() { key = Us_N_Export_Enum.Dictionary, ckey = Us_N_Export_Dict.yesno, iColumn = 5 });
+            exportBLL.list.Add(new Us_N_Export_Item() { key = Us_N_Export_Enum.Dictionary, ckey = Us_N_Export_Dict.mtarget, iColumn = 6 });
+            exportBLL.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.Int, iColumn = 4 });
+            exportBLL.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.CharAndMore, typemore = new Us_N_Export_CKType_More() { iMin = 1, iMax = 8, CName = "菜单编号" }, iColumn = 0 });
+            exportBLL.list.Add(new Us_N_Export_Item() { type = Us_N_Export_CKType.CharAndMore, typemore = new Us_N_Export_CKType_More() { iMin = 2, iMax = 30, CName = "菜单名称" }, iColumn = 2 });
             sOBJ.ExpSetting = ImpOut;
-            APIResult vv = base.UsExport_Interface(ref sOBJ, Twhere);
+            APIResult vv = base.UsExport_Interface(ref sOBJ, exportBLL);
             return vv;
 
         }
@@ -459,7 +459,6 @@ where isdel='0' and isenable='1' order by showid";
                 DataRow dr = dt.Rows[i];
                 string parentid = dr["parentid"].Ext_IsDBNull();
                 string menuid = dr["menuid"].Ext_IsDBNull();
-                btn = "";
                 btn = Us_ZtreeMenuBtn(dr, dt_rolemenu, dt_sysbutton);
                 KIOP_SystemMenu_Config item = new KIOP_SystemMenu_Config()
                 {

@@ -183,13 +183,13 @@ namespace Us.Core.BLL.cyteno {
         /// <param name="entity"></param>
         /// <returns></returns>
         public APIResult UsKEditSortSave(UsKSortPara entity) {
-            string[] mend = entity.value.UsSplit();
-            string ssrcipttemp = "";
-            string sResult = "update tb_userrole set showid={0} where id={1};";
-            for (int i = 0; i < mend.Length; i++) {
-                ssrcipttemp += string.Format(sResult, (i + 1).ToString(), mend[i].UsSQLSearchBadCharV2());
+            string[] sIDs = entity.value.UsSplit();
+            string sScript = "";
+            string sUpdateFormat = "update tb_userrole set showid={0} where id={1};";
+            for (int i = 0; i < sIDs.Length; i++) {
+                sScript += string.Format(sUpdateFormat, (i + 1).ToString(), sIDs[i].UsSQLSearchBadCharV2());
             }
-            res.ExecuteSQL(ssrcipttemp);
+            res.ExecuteSQL(sScript);
             _apiresult.msg = UsConst.sHTMLSaveSuccessstr;
             return _apiresult;
         }

@@ -29,10 +29,7 @@ namespace Us.Core.BLL.cyteno
 
             int iResult = 0;
 
-            UsSwitchType enus = default(UsSwitchType);
-
-            int nustype = Convert.ToInt32(sustype);
-            enus = (UsSwitchType)nustype;
+            UsSwitchType enus = (UsSwitchType)Convert.ToInt32(sustype);
 
             switch (enus)
             {

@@ -322,8 +322,7 @@ namespace Us.Core.BLL.cyteno
         /// <returns></returns>
         private APIResult UsRegisterRun(string sUserTel, string sUserName, string sUserPwd, string sUserEmail, string sOID = "1001", string sUserPic = "/assets5/oem/images/uphoto/default.jpg")
         {
-            string sSQL = "";
-            sSQL = "select count(*) from tb_userinfo where UserTel=@usertel and isdel='0'";
+            string sSQL = "select count(*) from tb_userinfo where UserTel=@usertel and isdel='0'";
 
             string result = res.ExecuteSQLScalar(sSQL, new Dictionary<string, object> { { "@usertel", sUserTel } });
 
@@ -368,7 +367,7 @@ namespace Us.Core.BLL.cyteno
         {
             DataTable dt = new DataTable();
             Us_Login_Status _iResult = UserKLogin_Check(entity, ref dt);
-            if (_iResult != 0)
+            if (_iResult != Us_Login_Status.Login_OK)
             {
                 _apiresult = UsKLoginErrorMsg(_iResult);
                 return _apiresult;
@@ -611,7 +610,7 @@ namespace Us.Core.BLL.cyteno
         {
             DataTable dt = new DataTable();
             Us_Login_Status _iResult = User_SSOKLogin(sUserID, ref dt);
-            if (_iResult != 0)
+            if (_iResult != Us_Login_Status.Login_OK)
             {
                 _apiresult = UsKLoginErrorMsg(_iResult);
                 return _apiresult;
@@ -692,7 +691,7 @@ namespace Us.Core.BLL.cyteno
 
             DataTable dt = new DataTable();
             Us_Login_Status _iResult = UserKLogin_Check_Bind(entity, ref dt);
-            if (_iResult != 0)
+            if (_iResult != Us_Login_Status.Login_OK)
             {
                 _apiresult = UsKLoginErrorMsg(_iResult);
                 return _apiresult;

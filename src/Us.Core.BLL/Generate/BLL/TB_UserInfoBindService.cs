@@ -117,7 +117,7 @@ namespace Us.Core.BLL.cyteno
         {
             sSQL = "delete from tb_userinfobind where userid='{0}' and bindssotype='{1}'";
             sSQL = string.Format(sSQL, UsSQLSafe(entity.sUserID), UsSQLSafe(entity.sBindSSOType));
-            string sTemp = res.ExecuteSQLScalar(sSQL);
+            res.ExecuteSQLScalar(sSQL);
             return 0;
 
         }
@@ -197,7 +197,7 @@ namespace Us.Core.BLL.cyteno
         {
             UserInfoBind_Data entity = (UserInfoBind_Data)Key.oKey;
             string sUserPic = entity.userface;
-            #region"AA"
+            #region "保存头像"
 
             sSQL = "select * from tb_userinfobind where isdel='0'";
             sSearch += UsSQLCharTools.UsSQLSearchJoin("bindssotype", entity.btype.ToString(), UsSQLCharOType.Like, UsSQLCharLType.And,null,true,true);
@@ -251,7 +251,7 @@ namespace Us.Core.BLL.cyteno
                     uib.sUserAddJson = "";
                     res.UpdateByEntity(uib);
                 }
-                _apiresult.msg = UsConst.sHTMLDetelestr + Us.Core.FrameWork.UsOBasic.K_I18N_Basic.i18n.basic.UserInfo_Update_Face + UsConst.sHTMLSuccessstr;
+                _apiresult.msg = UsConst.sHTMLDeletestr + Us.Core.FrameWork.UsOBasic.K_I18N_Basic.i18n.basic.UserInfo_Update_Face + UsConst.sHTMLSuccessstr;
             }
 
             _apiresult.data = sUserPic;
