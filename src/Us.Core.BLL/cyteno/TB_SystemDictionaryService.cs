@@ -89,7 +89,7 @@ namespace Us.Core.BLL.cyteno
             var rKeyEntity = new APIResult();
             if (Key.Key == UsEnumOtherKey.One)
             {
-                rKeyEntity = USGetTree();
+                rKeyEntity = UsGetTree();
             }
             else if (Key.Key == UsEnumOtherKey.Two)
             {
@@ -113,7 +113,7 @@ namespace Us.Core.BLL.cyteno
             return rKeyEntity;
         }
 
-        private APIResult USGetTree()
+        private APIResult UsGetTree()
         {
             APIResult rKeyEntity = new APIResult();
             sSQL = "select * from tb_systemdictionarygroup where IsDel='0' order by showid asc,id desc";
